@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Xml;
 using ES3000ENT.Framework.InterfaceMP1;
-using ES3000ENT.Framework.MP1.MPIUpdate;
 using Microsoft.Data.Sqlite;
 using Xunit;
 
